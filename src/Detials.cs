@@ -40,6 +40,13 @@ namespace WalletAccountant
         public Detials()
         {
             InitializeComponent();
+            // Loaded once per page, before the lists bind: a Back from AddItem returns to this
+            // page, whose lists show the same collections that AddItem adds to.
+            App.ViewMode.LoadCollectionFromDB(true);
+            App.ViewMode.LoadCollectionFromDB(false);
+            this.DataContext = App.ViewMode;
+            btnadd = (IApplicationBarIconButton)ApplicationBar.Buttons[0];
+            btndel = (IApplicationBarIconButton)ApplicationBar.Buttons[1];
         }
 
         private void Detials_Loaded(object sender, RoutedEventArgs e)
@@ -57,6 +64,8 @@ namespace WalletAccountant
                 // The key "isplaying" must match the key written in OnNavigatedFrom, or the panel
                 // will not reopen.
                 if (State.TryGetValue("isplaying", out o)) isDisplaying = (bool)o;
+                // Removed once read, so a panel closed since then does not reopen on a later return.
+                State.Remove("isplaying");
                 if (isDisplaying)
                 {
                     if (State.TryGetValue("title", out o)) title.Text = (string)o;

@@ -97,7 +97,6 @@ namespace WalletAccountant
             }
             if (MessageBox.Show("确定删除数据？数据删除后不可恢复！", "删除", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
             {
-                SearchVisualTreedel(monlist);
                 foreach (var item in mon)
                 {
                     App.ViewMode.DeleteItems(null,item,false);
