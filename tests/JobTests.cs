@@ -50,6 +50,8 @@ namespace Tests
             Assert.Contains("choseDate: «", Do("tap appbar.add.rest"));
             var added = Do("pick choseDate 2026-11-20", "tap 确定");
             Assert.Contains("tray: 新建月份记录成功！\n月份列表\n- [2026年11月]\n", added);
+            Assert.Contains("tray: 新建月份记录成功！", Do("tap appbar.add.rest"));
+            Assert.DoesNotContain("tray:", Do("tap 取消"));
             NewMonth("2026-12-31");
             Assert.Contains("- [2026年12月]\n- [2026年11月]\n", NewMonth("2025-01-01"));
             var same = NewMonth("2026-11-01");
@@ -246,6 +248,12 @@ namespace Tests
             Assert.Contains("newcode1: «****»", settings);
             Assert.Contains("tishi: «提示»", settings);
             Assert.Contains("月份列表\n- [2026年12月]", Do("back"));
+            SetCode("abc1");
+            Restart();
+            Assert.Contains("请输入密码：", Do("leave"));
+            var open = Do("type code abc1", "tap 进入", "leave");
+            Assert.Contains("月份列表", open);
+            Assert.DoesNotContain("请输入密码", open);
         }
     }
 }

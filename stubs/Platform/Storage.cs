@@ -250,8 +250,9 @@ namespace System.Data.Linq
                         for (int i = 0; i < columns.Count; i++)
                             if (!reader.IsDBNull(i)) Set(columns[i].Item1, entity, FromDb(reader.GetValue(i), TypeOf(columns[i].Item1)));
                         object known;
-                        if (Tracked.TryGetValue(Key(entity), out known)) entity = known;
-                        else Tracked[Key(entity)] = entity;
+                        string key = Key(entity);
+                        if (Tracked.TryGetValue(key, out known)) entity = known;
+                        else Tracked[key] = entity;
                         rows.Add(entity);
                     }
             });
