@@ -155,11 +155,17 @@ namespace System.Data.Linq
             return "[" + (table.Name ?? type.Name) + "]";
         }
 
-        static IEnumerable<Tuple<MemberInfo, ColumnAttribute>> Columns(Type type)
+        // The mapping of each entity type, read from its attributes once.
+        static readonly Dictionary<Type, List<Tuple<MemberInfo, ColumnAttribute>>> mappings = new Dictionary<Type, List<Tuple<MemberInfo, ColumnAttribute>>>();
+
+        static List<Tuple<MemberInfo, ColumnAttribute>> Columns(Type type)
         {
-            return type.GetMembers(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .Where(m => m.GetCustomAttribute<ColumnAttribute>() != null)
-                .Select(m => Tuple.Create(m, m.GetCustomAttribute<ColumnAttribute>()));
+            List<Tuple<MemberInfo, ColumnAttribute>> columns;
+            if (!mappings.TryGetValue(type, out columns))
+                mappings[type] = columns = type.GetMembers(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(m => m.GetCustomAttribute<ColumnAttribute>() != null)
+                    .Select(m => Tuple.Create(m, m.GetCustomAttribute<ColumnAttribute>())).ToList();
+            return columns;
         }
 
         static string ColumnName(Tuple<MemberInfo, ColumnAttribute> column) { return "[" + (column.Item2.Name ?? column.Item1.Name) + "]"; }
@@ -239,7 +245,7 @@ namespace System.Data.Linq
         internal List<object> Read(Type type)
         {
             var rows = new List<object>();
-            var columns = Columns(type).ToList();
+            var columns = Columns(type);
             Execute(command =>
             {
                 command.CommandText = "SELECT " + string.Join(", ", columns.Select(ColumnName)) + " FROM " + TableName(type);
