@@ -64,8 +64,6 @@ namespace WalletAccountant
                 // The key "isplaying" must match the key written in OnNavigatedFrom, or the panel
                 // will not reopen.
                 if (State.TryGetValue("isplaying", out o)) isDisplaying = (bool)o;
-                // Removed once read, so a panel closed since then does not reopen on a later return.
-                State.Remove("isplaying");
                 if (isDisplaying)
                 {
                     if (State.TryGetValue("title", out o)) title.Text = (string)o;
@@ -397,9 +395,9 @@ namespace WalletAccountant
 
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            // State is saved only when leaving forward or to the background with the panel shown,
-            // since a Back navigation ends the page.
-            if (e.NavigationMode != NavigationMode.Back && isDisplaying)
+            // State is saved whenever leaving forward or to the background, so a panel closed since
+            // an earlier save does not reopen; a Back navigation ends the page.
+            if (e.NavigationMode != NavigationMode.Back)
             {
                 State["isplaying"] = isDisplaying;
                 State["title"] = title.Text;

@@ -78,6 +78,7 @@ namespace WalletAccountant
                 indi.IsVisible = true;
                 page.SetValue(SystemTray.IsVisibleProperty, true);
                 indi.Text = info;
+                cout = 0;
                 timer.Start();
             }
         }

@@ -81,9 +81,7 @@ namespace WalletAccountant.ViewMode
             set
             {
                 allMoneyOut = value;
-                // Raises "AllMoney", so a binding on AllMoneyOut itself is not told the collection
-                // was replaced.
-                NotifyPropertyChanged("AllMoney");
+                NotifyPropertyChanged("AllMoneyOut");
             }
         }
 
@@ -101,8 +99,7 @@ namespace WalletAccountant.ViewMode
             set
             {
                 allMoneyIn = value;
-                // Also raises "AllMoney" rather than "AllMoneyIn".
-                NotifyPropertyChanged("AllMoney");
+                NotifyPropertyChanged("AllMoneyIn");
             }
         }
 
@@ -120,8 +117,7 @@ namespace WalletAccountant.ViewMode
             set
             {
                 allMonth = value;
-                // Also raises "AllMoney" rather than "AllMonth".
-                NotifyPropertyChanged("AllMoney");
+                NotifyPropertyChanged("AllMonth");
             }
         }
         #endregion
