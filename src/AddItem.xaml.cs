@@ -35,7 +35,7 @@ namespace WalletAccountant
         /// </summary>
         void AddItem_Loaded(object sender, RoutedEventArgs e)
         {
-            string str = this.NavigationContext.QueryString["isOut"] as string;
+            string str = this.NavigationContext.QueryString["isOut"];
             if (str == "no")
             {
                 isOut = false;
@@ -87,7 +87,7 @@ namespace WalletAccountant
             }
             // Comparing only year and month as "yyyyMM" text, so any day inside the logged month
             // passes.
-            string choseTime = (this.choseDate.Value as DateTime?).Value.ToString("yyyyMM");
+            string choseTime = this.choseDate.Value.Value.ToString("yyyyMM");
              if ( dt.ToString("yyyyMM")!=choseTime)
              {
                  MessageBox.Show("日期不在当月范围内!");
@@ -106,7 +106,7 @@ namespace WalletAccountant
                 }
                 MoneyInfo mInfo = new MoneyInfo
                 {
-                    Date = (this.choseDate.Value as DateTime?).Value,
+                    Date = this.choseDate.Value.Value,
                     IsOut = addout.Visibility== Visibility.Visible,
                     Money = Convert.ToDouble(this.money.Text),
                     Type = WhichType(),

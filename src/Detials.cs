@@ -94,8 +94,7 @@ namespace WalletAccountant
                 using (StreamReader steamReader = new StreamReader(file))
                 {
                     string strType = isOut ? "out" : "in";
-                    XDocument doc = new XDocument();
-                    doc = XDocument.Load(steamReader);
+                    XDocument doc = XDocument.Load(steamReader);
                     IEnumerable<Model> Items =
                         doc.Descendants(strType)
                            .OrderByDescending(query => int.Parse(query.Element("time").Value))
@@ -136,8 +135,7 @@ namespace WalletAccountant
                 {
                     // The list index is used as an index into AllMoneyOut, so the list's order
                     // must match that collection.
-                    var items = App.ViewMode.AllMoneyOut[OutList.SelectedIndex];
-                    App.ViewMode.DeleteItems(items, null, true);
+                    App.ViewMode.DeleteItems(App.ViewMode.AllMoneyOut[OutList.SelectedIndex], null, true);
                     DisplayInfo.Display.SetDisplayInfo("删除记录成功！");
                 }
             }

@@ -59,7 +59,7 @@ namespace WalletAccountant
         /// </summary>
         private DateTime StringToDate(string str)
         {
-           return new DateTime((short)Convert.ToInt16( str.Substring(0, 4)), (short)Convert.ToInt16( str.Substring(5, 2)), 1);
+           return new DateTime(Convert.ToInt16( str.Substring(0, 4)), Convert.ToInt16( str.Substring(5, 2)), 1);
         }
 
         /// <summary>

@@ -111,7 +111,7 @@ namespace WalletAccountant
             // Records are keyed by the first of the month, so any day picked in March 2012 maps to
             // 2012-03-01 and a second March record is rejected.
             DateTime dt = new DateTime(choseDate.Value.Value.Year, choseDate.Value.Value.Month, 1);
-            var AllMonth = from n in App.ViewMode.AllMonth.Cast<MonthInfo>() where dt == n.Month select n;
+            var AllMonth = from n in App.ViewMode.AllMonth where dt == n.Month select n;
             if (AllMonth.Count() > 0)
             {
                 MessageBox.Show("记录已存在！");

@@ -298,7 +298,7 @@ namespace WalletAccountant.ViewMode
             if (month != null)
             {
                 //清空月份容器中的信息
-                ((IList<MonthInfo>)AllMonth).Remove(month);
+                AllMonth.Remove(month);
 
                 //清空月份下的流水
                 dbContext.MonthItems.DeleteOnSubmit(month);
@@ -345,8 +345,7 @@ namespace WalletAccountant.ViewMode
         {
             // Casting to double? lets an empty month sum to null in the database query, which "??
             // 0" turns into 0 instead of failing on a null total.
-            double sum = (from MoneyInfo n in dbContext.MoneyItems where n.IsOut == isOut && (n.Date >= date && n.Date < date.AddMonths(1)) select (double?)n.Money).Sum() ?? 0;
-            return sum;
+            return (from MoneyInfo n in dbContext.MoneyItems where n.IsOut == isOut && (n.Date >= date && n.Date < date.AddMonths(1)) select (double?)n.Money).Sum() ?? 0;
         }
 
         /// <summary>
