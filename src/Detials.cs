@@ -206,10 +206,10 @@ namespace WalletAccountant
                 using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
                 using (IsolatedStorageFileStream stream = new IsolatedStorageFileStream(filename, FileMode.OpenOrCreate, store))
                 {
-                    string path = isOut ? "out" : "in";
+                    string strType = isOut ? "out" : "in";
                     // Icon names indexed by the category number, so type must be in 0 to 7; a
                     // larger value throws and shows the error message.
-                    string[] path1 =
+                    string[] icons =
                     {
                         "food.png",
                         "clothe.png",
@@ -221,11 +221,11 @@ namespace WalletAccountant
                         "others.png"
                     };
                     XElement newItem =
-                        new XElement(path,
+                        new XElement(strType,
                                      new XElement("time", time),
                                      new XElement("describe", des),
                                      new XElement("total", money),
-                                     new XElement("path", "images/" + path1[type]),
+                                     new XElement("path", "images/" + icons[type]),
                                      new XElement("type", type.ToString()));
                     using (StreamReader stdRead = new StreamReader(stream))
                     {

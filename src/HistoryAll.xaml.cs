@@ -25,16 +25,16 @@ namespace WalletAccountant
             // as of its creation.
             foreach (var item in App.ViewMode.AllMonth)
             {
-                    double outtime=App.ViewMode.CountAllFromDB(true,item.Month);
-                            allOut += outtime;
+                    double monthOut=App.ViewMode.CountAllFromDB(true,item.Month);
+                            allOut += monthOut;
 
-                  double intime = App.ViewMode.CountAllFromDB(false, item.Month);
-                    allIn += intime;
+                  double monthIn = App.ViewMode.CountAllFromDB(false, item.Month);
+                    allIn += monthIn;
                     list.Add(new CountMode
                            {
-                               AllIn = intime,
-                               AllOut = outtime,
-                               AllLeft = intime - outtime,
+                               AllIn = monthIn,
+                               AllOut = monthOut,
+                               AllLeft = monthIn - monthOut,
                                Date = item.Month.ToString("yyyy年MM月")
                            });
             }
